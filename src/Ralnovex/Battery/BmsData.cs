@@ -58,3 +58,44 @@ namespace Ralnovex.Battery
         public string strTemperatureState;
     }
 }
+
+namespace Ralnovex.Battery
+{
+    /// <summary>
+    /// 电芯SOH计数：每一行SOH信息的计数，任一非零即为异常
+    /// </summary>
+    public class CellSoh
+    {
+        public int[] SohCount;
+        public bool IsUnNormal;
+    }
+
+    /// <summary>
+    /// 一条历史数据记录
+    /// </summary>
+    public class HistoryData
+    {
+        public int nIndex;
+        public string strTime;
+        public int Voltage;
+        public int Current;
+        public int Temperature;
+        public int TempLow;
+        public int TempHigh;
+        public uint VolLow;
+        public uint VolHigh;
+        public string BaseStatus;
+        public string VolStatus;
+        public string CurrStatus;
+        public string TempStatus;
+        public string Percent;
+        public string strEvent;
+    }
+
+    /// <summary>
+    /// 任务消息附带的电池信息（TaskMessage.RgxBatInfo）
+    /// </summary>
+    public class RgxInfo
+    {
+    }
+}

@@ -679,7 +679,7 @@ namespace Ralnovex.Battery
 
         public string GetBuffer()
         {
-            return _response;
+            return _buffer;
         }
 
         public void ClearBuffer()

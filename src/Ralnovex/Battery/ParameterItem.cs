@@ -19,7 +19,7 @@ namespace Ralnovex.Battery
         /// The value always starts as an empty string, never null, until a read or user entry fills
         /// it.
         /// </summary>
-        public ParameterItem(ParamType paramtype, string itemname, string cmdheader, string cmdbody, bool haslimits, int lowlimit, int highlimit, string[] multilanguage)
+        public ParameterItem(ParamType paramtype, string itemname, string cmdheader, string cmdbody, bool haslimits, int lowlimit, int highlimit, params string[] multilanguage)
         {
             _paramtype = paramtype;
             _itemName = itemname;
