@@ -178,7 +178,7 @@ namespace Ralnovex.Battery
         /// A reply counts as invalid when it contains any of the four console error phrases;
         /// parsers then return without changing state.
         /// </summary>
-        bool IsReceiveInvalidStr(string strInfo)
+        internal bool IsReceiveInvalidStr(string strInfo)
         {
             if (strInfo.Contains(strError1)
                 || strInfo.Contains(strError2)
