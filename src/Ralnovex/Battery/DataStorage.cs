@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace Ralnovex.Battery
 {
@@ -8,10 +10,22 @@ namespace Ralnovex.Battery
     /// </summary>
     public class DataStorage
     {
+        /// <summary>
+        /// The callback is posted to the caller's context (the window's thread), so it runs after
+        /// the caller has stored the returned IAsyncResult.
+        /// </summary>
         public IAsyncResult SaveTextData(string text, string path, AsyncCallback callback)
         {
-            Action<string, string> write = File.WriteAllText;
-            return write.BeginInvoke(path, text, callback, null);
+            SynchronizationContext context = SynchronizationContext.Current;
+            Task task = Task.Run(() => File.WriteAllText(path, text));
+            task.ContinueWith(t =>
+            {
+                if (context != null)
+                    context.Post(state => callback(t), null);
+                else
+                    callback(t);
+            });
+            return task;
         }
     }
 }
