@@ -9,38 +9,60 @@ namespace BmsUpdate.Tests
     [Collection("serial")]
     public class WorkerTests
     {
-        [Fact]
-        public void ConnectReadsDeviceInfoThenRs485ScanAndDisconnect()
+        /// <summary>A driver whose worker has connected to the stand-in.</summary>
+        static WorkerDriver Connected(UnitOnPty unit)
         {
-            using (UnitOnPty unit = new UnitOnPty("--name BMU4S --barcode SN0042 --soft V2.1.3 --volts 3300,3310,3290 --temps 25000,26000,24000"))
+            WorkerDriver d = new WorkerDriver(unit.ProgramPort);
+            Assert.True(d.Send(TaskFlag.Connect));
+            Assert.Equal(ConnectState.ConsoleConnected, d.Bms.ConnectState);
+            return d;
+        }
+
+        [Fact]
+        public void ConnectReadsDeviceInfoDisconnectAndConnectAgain()
+        {
+            using (UnitOnPty unit = new UnitOnPty("--name BMU4S --barcode SN0042 --soft V2.1.3 --volts 3300,3310,3290"))
             {
-                WorkerDriver d = new WorkerDriver(unit.ProgramPort);
-                Assert.True(d.Send(TaskFlag.Connect));
-                Assert.Equal(ConnectState.ConsoleConnected, d.Bms.ConnectState);
+                WorkerDriver d = Connected(unit);
                 DeviceInfo info = d.Bms.CurrScaningBmu.DeviceInfo;
                 Assert.Equal(new[] { "BMU4S", "SN0042", "V2.1.3" }, new[] { info.strDeviceName, info.strBarcode, info.strSoftVersion });
                 Assert.Equal(3, info.nCellNumber);
 
+                Assert.True(d.Send(TaskFlag.Disconnect));
+                Assert.Equal(ConnectState.ConsoleDisconnected, d.Bms.ConnectState);
+
+                d.Worker.InitialSerialPort(unit.ProgramPort);
+                d.Worker.RunBackgroundWorkerAsync();
+                Assert.True(d.Send(TaskFlag.Connect));
+                Assert.Equal(ConnectState.ConsoleConnected, d.Bms.ConnectState);
+            }
+        }
+
+        [Fact]
+        public void Rs485RateIsKeptOrRefused()
+        {
+            using (UnitOnPty unit = new UnitOnPty("--rates 9600,115200"))
+            {
+                WorkerDriver d = Connected(unit);
                 d.Bms.Rs485Rate = "115200";
                 Assert.True(d.Send(TaskFlag.ConfigRS485Rate));
                 Assert.True(d.Bms.Rs485SetPass);
                 d.Bms.Rs485Rate = "500000";
                 Assert.True(d.Send(TaskFlag.ConfigRS485Rate));
                 Assert.False(d.Bms.Rs485SetPass);
+            }
+        }
 
+        [Fact]
+        public void ScanFillsPackAndCellData()
+        {
+            using (UnitOnPty unit = new UnitOnPty("--volts 3300,3310,3290 --temps 25000,26000,24000"))
+            {
+                WorkerDriver d = Connected(unit);
                 Assert.True(d.Send(TaskFlag.ScanModule));
                 BatManageUnit bmu = d.Bms.CurrScaningBmu;
                 Assert.Equal(9900, bmu.moduleData.Voltage);
                 Assert.Equal(new object[] { "3310", "26000", "Normal", "Normal" }, Enumerable.Range(0, 4).Select(j => bmu.cellData[1, j]));
-
-                Assert.True(d.Send(TaskFlag.Disconnect));
-                Assert.Equal(ConnectState.ConsoleDisconnected, d.Bms.ConnectState);
-
-                // connecting again after a disconnect
-                d.Worker.InitialSerialPort(unit.ProgramPort);
-                d.Worker.RunBackgroundWorkerAsync();
-                Assert.True(d.Send(TaskFlag.Connect));
-                Assert.Equal(ConnectState.ConsoleConnected, d.Bms.ConnectState);
             }
         }
 
@@ -75,8 +97,7 @@ namespace BmsUpdate.Tests
         {
             using (UnitOnPty unit = new UnitOnPty("--barcode SN0042 --nak-frame 3"))
             {
-                WorkerDriver d = new WorkerDriver(unit.ProgramPort);
-                Assert.True(d.Send(TaskFlag.Connect));
+                WorkerDriver d = Connected(unit);
                 d.Bms.updataFilePath = Firmware(unit.Dir, 1000);
                 List<int> progress = new List<int>();
                 List<UpdateStep> steps = Update(d, TaskFlag.UpdateVersion, progress);
@@ -101,8 +122,7 @@ namespace BmsUpdate.Tests
         {
             using (UnitOnPty unit = new UnitOnPty("--barcode SN0042 --break-frame 2"))
             {
-                WorkerDriver d = new WorkerDriver(unit.ProgramPort);
-                Assert.True(d.Send(TaskFlag.Connect));
+                WorkerDriver d = Connected(unit);
                 d.Bms.updataFilePath = Firmware(unit.Dir, 300);
                 List<int> progress = new List<int>();
                 Assert.Equal(new[] { UpdateStep.Start, UpdateStep.ErrorRetry }, Update(d, TaskFlag.UpdateVersion, progress).ToArray());
@@ -119,8 +139,7 @@ namespace BmsUpdate.Tests
         {
             using (UnitOnPty unit = new UnitOnPty("--refuse-update yes"))
             {
-                WorkerDriver d = new WorkerDriver(unit.ProgramPort);
-                Assert.True(d.Send(TaskFlag.Connect));
+                WorkerDriver d = Connected(unit);
                 d.Bms.updataFilePath = Firmware(unit.Dir, 10);
                 Assert.Equal(new[] { UpdateStep.BacktoSystem }, Update(d, TaskFlag.UpdateVersion, new List<int>()).ToArray());
                 Assert.Equal(ConnectState.ConsoleConnected, d.Bms.ConnectState);
