@@ -61,6 +61,7 @@ namespace BmsUpdate.Tests
         public readonly BatManageSystem Bms = new BatManageSystem();
         public readonly System.Collections.Generic.List<string> Debug = new System.Collections.Generic.List<string>();
         public bool TimedOut;
+        public TaskMessage Last;
 
         public WorkerDriver(string port)
         {
@@ -81,7 +82,8 @@ namespace BmsUpdate.Tests
         {
             using (ManualResetEvent done = new ManualResetEvent(false))
             {
-                Worker.SendMessage(new TaskMessage(flag, Bms, flag.ToString(), m => done.Set(), (m, t) => { }, progress, step), false);
+                Last = new TaskMessage(flag, Bms, flag.ToString(), m => done.Set(), (m, t) => { }, progress, step);
+                Worker.SendMessage(Last, false);
                 return done.WaitOne(timeout);
             }
         }

@@ -27,6 +27,7 @@ namespace BmsUpdate.Tests
                 DeviceInfo info = d.Bms.CurrScaningBmu.DeviceInfo;
                 Assert.Equal(new[] { "BMU4S", "SN0042", "V2.1.3" }, new[] { info.strDeviceName, info.strBarcode, info.strSoftVersion });
                 Assert.Equal(3, info.nCellNumber);
+                Assert.Contains("Device name         : BMU4S", d.Last.GetBuffer());
 
                 Assert.True(d.Send(TaskFlag.Disconnect));
                 Assert.Equal(ConnectState.ConsoleDisconnected, d.Bms.ConnectState);

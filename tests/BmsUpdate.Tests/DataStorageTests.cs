@@ -1,0 +1,26 @@
+using System.IO;
+using Ralnovex.Battery;
+using Xunit;
+
+namespace BmsUpdate.Tests
+{
+    public class DataStorageTests
+    {
+        [Fact]
+        public void SaveTextDataWritesTheFileThenCallsBack()
+        {
+            string path = Path.GetTempFileName();
+            using (System.Threading.ManualResetEvent called = new System.Threading.ManualResetEvent(false))
+            {
+                System.IAsyncResult result = null;
+                System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+                System.IAsyncResult returned = new DataStorage().SaveTextData("log\r\nline", path, r => { result = r; called.Set(); });
+                Assert.True(called.WaitOne(5000));
+                Assert.Same(returned, result);
+                Assert.True(returned.IsCompleted);
+                Assert.Equal("log\r\nline", File.ReadAllText(path));
+            }
+            File.Delete(path);
+        }
+    }
+}
