@@ -47,7 +47,7 @@ namespace BmsUpdate.Tests
         public void DeviceInfoErrors()
         {
             string[] badCells = Info.Select(v => v == "16" ? "many" : v).ToArray();
-            Assert.Equal(0, new BatManageUnit().RegoutDeviceInfo(Items("\r\n", badCells)).DeviceInfo.nCellNumber);
+            Assert.Equal(-1, new BatManageUnit().RegoutDeviceInfo(Items("\r\n", badCells)).DeviceInfo.nCellNumber);
             Assert.Equal(-1, new BatManageSystem().RegoutDeviceInfo(Items("\r\n\r\n", badCells)).DeviceInfo.nCellNumber);
             // the system parser needs the address
             Assert.Throws<FormatException>(() => new BatManageSystem().RegoutDeviceInfo(Items("\r\n\r\n", Info.Skip(2).ToArray())));
@@ -75,19 +75,19 @@ namespace BmsUpdate.Tests
             Assert.Equal("1 ", bmu.HighCellVoltIndexs);
             Assert.True(bmu.dictCellVoltStatus["HV"]);
             Assert.False(bmu.dictCellVoltStatus["Normal"]);
-            // first scan: 4 module states, 2 per cell, sensor and cycle
-            Assert.Equal(10, events.Count);
+            // first scan: 4 module states, 2 per cell and sensor; it opens the first report period
+            Assert.Equal(9, events.Count);
             Assert.Contains(events, e => e.EventSource == EventSource.CellVoltage && e.Level == 1);
-            Assert.Contains(events, e => e.EventSource == EventSource.CycleAdded);
-            Assert.Equal(1, bmu.ReportDataTable.Rows.Count);
+            Assert.Equal(0, bmu.ReportDataTable.Rows.Count);
 
-            // only the changed basic state raises an event and closes a report row
+            // only the changed basic state and the cycle raise events; the state closes a report row
             events.Clear();
-            bmu.RegoutScanResult_Default(Scan("Idle", "High", 3));
-            Assert.Single(events);
-            Assert.Equal("Charge", bmu.ReportDataTable.Rows[1]["状态"]);
+            bmu.RegoutScanResult_Default(Scan("Idle", "High", 4));
+            Assert.Equal(new[] { "电池组Idle", "循环" }, events.Select(e => e.strEventName));
+            Assert.Equal("Charge", bmu.ReportDataTable.Rows[0]["状态"]);
+            Assert.NotEqual(DateTime.MinValue.ToString(), bmu.ReportDataTable.Rows[0]["起始时间"]);
             bmu.AddLastDuration();
-            Assert.Equal("Idle", bmu.ReportDataTable.Rows[2]["状态"]);
+            Assert.Equal("Idle", bmu.ReportDataTable.Rows[1]["状态"]);
 
             // the B43 layout names the high state HV
             BatManageUnit b43 = new BatManageUnit().RegoutScanResult_B43(Scan("Charge", "HV", 3));
@@ -194,7 +194,7 @@ namespace BmsUpdate.Tests
             sb.Append("Shut time : 12.5\r\n");
             if (withSaveAndSleep)
                 sb.Append("Data Save every day\r\nStart : 08:00\r\nEnd : 18:00\r\nSave Interval : 60\r\n")
-                  .Append("[Sleep ctrl]\r\nSw : ON\r\nSleep every week\r\nFrom : Mon 22:00\r\nTo : Tue 06:00\r\n")
+                  .Append("Buzzer : OFF\r\n[Sleep ctrl]\r\nSw : ON\r\nSleep every week\r\nFrom : Mon 22:00\r\nTo : Tue 06:00\r\n")
                   .Append("Low Coulomb Percent : 20 %\r\n");
             return sb.Append("Command completed successfully\r\n").ToString();
         }
@@ -250,6 +250,10 @@ namespace BmsUpdate.Tests
             Assert.Equal("未能正确获取此项值", bmu.BmuParams.DictParamItems[ParamType.RECINV].Itemvalue);
             Assert.Equal("—  —", bmu.BmuParams.DictParamItems[ParamType.SOCW].Itemvalue);
             Assert.False(bmu.BmuParams.DictParamOperationResult[ParamOperationType.Set]);
+            // a version without parameters still has its notes
+            BMUParameters param = new BMUParameters { VersionID = VersionID.PreB49 };
+            Assert.Equal("Ready.", param.GetSetNote(Language.EN, BMUParameters.ParamSetStep.Ready));
+            Assert.Equal("", param.GetSetNote(Language.EN, BMUParameters.ParamSetStep.Invalid));
         }
 
         [Fact]
@@ -275,7 +279,7 @@ namespace BmsUpdate.Tests
             Assert.Empty(ctrl.DictControlItems);
 
             BatManageUnit bmu = new BatManageUnit();
-            bmu.RegoutCtrlStatus("CHG : ON\r\nDSG : OFF\r\nBUZ : ON\r\n");
+            bmu.RegoutCtrlStatus("CONTROL STATUS\r\nCHG : ON\r\nDSG : OFF\r\nBUZ : ON\r\n");
             Assert.Equal(new[] { true, false, true }, bmu.BmuControls.DictControlItems.Values.Take(3).Select(i => i.Itemvalue));
             Assert.True(bmu.BmuControls.DictControlOperationResult[ControlOperationType.CtrlHasGotten]);
             bmu.RegoutProtectionStatus_Default("Protection : POV PHV SC\r\nBOV\r\n");
@@ -310,7 +314,7 @@ namespace BmsUpdate.Tests
             Assert.Equal("Weird", BatDictionary.GetChsName("Weird"));
             Assert.Equal("容量正常", BatDictionary.GetChsSocState("Full"));
             Assert.Equal("过温保护", BatDictionary.GetChsTemprName("OT"));
-            Assert.Equal(new[] { 2, 1, 0, -1 }, new[] { "OV", "DOCAlm", "Idle", "Weird" }.Select(BatDictionary.GetEventLevel));
+            Assert.Equal(new[] { 2, 1, 0, 2, -1 }, new[] { "OV", "DOCAlm", "Idle", "Unknown", "Weird" }.Select(BatDictionary.GetEventLevel));
             Assert.Equal(EventSource.ModuleTemperature, BatDictionary.GetMdlEventSource(4));
             Assert.Equal(EventSource.UnKnown, BatDictionary.GetMdlEventSource(9));
             Assert.Equal("temperature sensor", BatDictionary.GetEventSensor("32"));

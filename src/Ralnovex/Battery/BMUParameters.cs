@@ -499,8 +499,8 @@ namespace Ralnovex.Battery
                                                                 "电池组容量低于此值时容量低告警，设置范围0~90",
                                                                 "Alarm when capacity is lower than the value,0~90"));
                     break;
-                // PreB49 leaves the list empty. After that, ParamItem, GetCmdString,
-                // WriteParamValue and GetSetNote all throw, because they index into it.
+                // PreB49 leaves the list empty. After that, ParamItem, GetCmdString and
+                // WriteParamValue throw, because they index into it.
                 case VersionID.PreB49:
                     break;
             }
@@ -589,9 +589,9 @@ namespace Ralnovex.Battery
                     break;
             }
             #endregion
-            // The title is read before the step is examined. An empty list or a bad index
-            // therefore throws even for steps such as Ready that do not need an item.
-            string title = _dictParamItems.ElementAt(_index).Value.MultiLanguage[langIdx];
+            // The title is only the caption of the failure dialogs; with an empty list (PreB49) or
+            // an index outside it there is no item and the caption stays empty.
+            string title = _dictParamItems.ElementAtOrDefault(_index).Value?.MultiLanguage[langIdx];
             string strnote = string.Empty;
             switch (step)
             {

@@ -155,7 +155,7 @@ namespace Ralnovex.Battery
             row["状态"] = ModuleStatus[0];
             row["起始时间"] = preStateStartTime;
             row["结束时间"] = current;
-            // Duration is in seconds. With preStateStartTime still at DateTime.MinValue (no change
+            // Duration is in seconds. With preStateStartTime still at DateTime.MinValue (no scan
             // seen yet), it spans from year 1.
             row["持续时间"] = DateTime.Now.Subtract(preStateStartTime).TotalSeconds;
             row["容量"] = SOC;
@@ -297,10 +297,10 @@ namespace Ralnovex.Battery
         /// <returns></returns>
         private int TryGetInt(string strInfo)
         {
-            // A failed parse gives 0, because TryParse overwrites the -1 default even when it
-            // fails.
+            // A failed parse, or a missing value, gives -1.
             int nRtn = -1;
-            Int32.TryParse(strInfo, out nRtn);
+            if (!Int32.TryParse(strInfo, out nRtn))
+                nRtn = -1;
             return nRtn;
         }
 
@@ -420,7 +420,9 @@ namespace Ralnovex.Battery
                         row["结束时间"] = current;
                         row["持续时间"] = DateTime.Now.Subtract(preStateStartTime).TotalSeconds;
                         row["容量"] = SOC;
-                        m_reportDataTable.Rows.Add(row);
+                        // The first scan has no state to close; it only starts the first period.
+                        if (preModuleStatus[i] != null)
+                            m_reportDataTable.Rows.Add(row);
                         preStateStartTime = current;
                         _lastState = ModuleStatus[0];
 
@@ -500,9 +502,9 @@ namespace Ralnovex.Battery
 
             if (OtherStatus[1] != preOtherStauts[1])
             {
-                // Convert.ToInt32 throws on non-numeric cycle text. Since the previous value
-                // starts as null rather than empty, the first scan also raises a cycle event.
-                if (Convert.ToInt32(OtherStatus[1]) >= 0 && preOtherStauts[1] != string.Empty)
+                // Convert.ToInt32 throws on non-numeric cycle text. The first scan has no previous
+                // value and raises no cycle event.
+                if (Convert.ToInt32(OtherStatus[1]) >= 0 && !string.IsNullOrEmpty(preOtherStauts[1]))
                 {
                     OnRaiseBatteryEvent(new BatteryEventArgs(0, EventSource.CycleAdded, "-1", "循环", "完成第" + OtherStatus[1].ToString() + "循环"));
                 }
@@ -658,7 +660,7 @@ namespace Ralnovex.Battery
             //循环
             if (OtherStatus[1] != preOtherStauts[1])
             {
-                if (Convert.ToInt32(OtherStatus[1]) >= 0 && preOtherStauts[1] != string.Empty)
+                if (Convert.ToInt32(OtherStatus[1]) >= 0 && !string.IsNullOrEmpty(preOtherStauts[1]))
                 {
                     OnRaiseBatteryEvent(new BatteryEventArgs(0, EventSource.CycleAdded, "-1", "循环", "完成第" + OtherStatus[1].ToString() + "循环"));
                 }
@@ -1242,9 +1244,7 @@ namespace Ralnovex.Battery
                 string SleepCtrlInfo = regSleepCtrl.Match(strInfo).Value;
                 //[ON] OFF]
                 Regex regSleepSW = new Regex(@"[ONF]{2,}");
-                // Searches the whole reply rather than the Sleep block, so the first ON/OFF
-                // anywhere in the reply wins.
-                _bmuParams.DictParamItems[ParamType.SLEEPSW].Itemvalue = regSleepSW.Match(strInfo).Value;
+                _bmuParams.DictParamItems[ParamType.SLEEPSW].Itemvalue = regSleepSW.Match(SleepCtrlInfo).Value;
 
                 Regex regSleepSetType = new Regex(@"every\s+(day|week|month)");
                 string strSleepSetCircleType = regSleepSetType.Match(SleepCtrlInfo).Value.Replace("every", "").Trim();
@@ -1384,7 +1384,7 @@ namespace Ralnovex.Battery
                 return this;
 
             //   NP          :  OFF 
-            Regex regCtrlItem = new Regex(@"[A-Z][\s]+:[\s]+(OFF)|(ON)");
+            Regex regCtrlItem = new Regex(@"[A-Z][\s]+:[\s]+(OFF|ON)");
             Regex regCtrlStatus = new Regex(@"(ON)|(OFF)");
             List<string> CurrCtrlStatus = new List<string>();
 

@@ -85,12 +85,11 @@ namespace Ralnovex.Battery
         private Dictionary<ControlOperationType, bool> _dictControlOperationResult = new Dictionary<ControlOperationType, bool>();
 
         /// <summary>
-        /// The table starts as PostB49 items, but the VersionID property still holds its default
-        /// until it is set, so command text follows that default rather than PostB49.
+        /// The table starts as PostB49 items, and VersionID says so, so command text follows PostB49.
         /// </summary>
         public BMUControls()
         {
-            InitializeBmuControls(VersionID.PostB49);
+            VersionID = VersionID.PostB49;
             InitializeBmuControlOperations();
         }
 

@@ -136,7 +136,7 @@ namespace Ralnovex.Battery
             // Note： 实际电池组的告警等级为特例，只针对内部遥信状态，此处为界面显示的告警级别，请勿变更
             object[,] arryOfEventLevel = {{"Idle",0}, {"Charge",0},{"Dischg",0},{"SysError",2},{"Normal",0},{"OV",2},
 										{"High",1},{"Low",1},{"UV",2},{"Sleep",2},{"SC",2},{"DOC",2},{"DOCAlm",1},{"COC",2},
-										{"COCAlm",1},{"OT",2},{"UT",2},{"LT",1},{"HT",1},{"UnKnown",2}};
+										{"COCAlm",1},{"OT",2},{"UT",2},{"LT",1},{"HT",1},{"Unknown",2}};
             _batDictEventLevel.Clear();
             for (int i = 0; i < arryOfEventLevel.GetLength(0); i++)
             {
