@@ -550,6 +550,7 @@ namespace BmsUpdate
             OpenFileDialog openfiledlg = new OpenFileDialog();
             openfiledlg.Filter = "bin files (*.bin)|*.bin|All files (*.*)|*.*"; //限制只能打开的是bin格式的文档
             openfiledlg.FileName = tbxPath.Text;
+            openfiledlg.RestoreDirectory = true; //不改变当前目录，升级日志仍写在程序目录下
 
             if (DialogResult.OK == openfiledlg.ShowDialog() && openfiledlg.FileName != null) //打开指定的文件
             {
@@ -558,6 +559,8 @@ namespace BmsUpdate
                 //获取文件名
                 int order = tbxPath.Text.LastIndexOf("\\");
                 int point = tbxPath.Text.LastIndexOf(".");
+                if (point <= order)   //文件名没有扩展名
+                    point = tbxPath.Text.Length;
                 string temp = tbxPath.Text.Substring(order + 1, point - order - 1).ToLower();
             }
         }
@@ -793,11 +796,11 @@ namespace BmsUpdate
                 // The seventh character of the board version picks the firmware folder: "D" reads
                 // from US2000A+, "C" from US2000A. Any other value, or a version shorter than
                 // seven characters, gives no file.
-                if (boardVersion.Substring(6, 1) == "D")
+                if (boardVersion.Length > 6 && boardVersion.Substring(6, 1) == "D")
                 {
                     dic.Clear();
                     p += @"\US2000A+";
-                    foreach (string filepath in Directory.GetFiles(p, "*.bin"))
+                    foreach (string filepath in Directory.Exists(p) ? Directory.GetFiles(p, "*.bin") : new string[0])
                     {
                         dic.Add(filepath, File.GetCreationTime(filepath));
                     }
@@ -811,11 +814,11 @@ namespace BmsUpdate
                     var dicSort = from objDic in dic orderby objDic.Value descending select objDic;
                     return dicSort.First().Key;
                 }
-                else if (boardVersion.Substring(6, 1) == "C")
+                else if (boardVersion.Length > 6 && boardVersion.Substring(6, 1) == "C")
                 {
                     dic.Clear();
                     p += @"\US2000A";
-                    foreach (string filepath in Directory.GetFiles(p, "*.bin"))
+                    foreach (string filepath in Directory.Exists(p) ? Directory.GetFiles(p, "*.bin") : new string[0])
                     {
                         dic.Add(filepath, File.GetCreationTime(filepath));
                     }
