@@ -550,7 +550,7 @@ namespace BmsUpdate
             OpenFileDialog openfiledlg = new OpenFileDialog();
             openfiledlg.Filter = "bin files (*.bin)|*.bin|All files (*.*)|*.*"; //限制只能打开的是bin格式的文档
             openfiledlg.FileName = tbxPath.Text;
-            openfiledlg.RestoreDirectory = true; //不改变当前目录，升级日志仍写在程序目录下
+            openfiledlg.RestoreDirectory = true; //对话框不改变当前目录，升级日志仍写在启动时的目录下
 
             if (DialogResult.OK == openfiledlg.ShowDialog() && openfiledlg.FileName != null) //打开指定的文件
             {

@@ -85,7 +85,8 @@ namespace Ralnovex.Battery
         private Dictionary<ControlOperationType, bool> _dictControlOperationResult = new Dictionary<ControlOperationType, bool>();
 
         /// <summary>
-        /// The table starts as PostB49 items, and VersionID says so, so command text follows PostB49.
+        /// The table starts as PostB49 items and VersionID is set to match, so command text follows
+        /// PostB49.
         /// </summary>
         public BMUControls()
         {

@@ -649,7 +649,6 @@ namespace Ralnovex.Battery
         public ReportProgress DoReportProgress;
         public MsgProcessOvertime DoProcessOvertime;
         public DateTime MsgTime;
-        private string _response;
 
         /// <summary>
         /// The delegate fields start null, so += here just stores each callback.
