@@ -16,7 +16,7 @@ namespace Ralnovex.Battery
     /// </summary>
     public class BatManageSystem
     {
-        private int _nMaxUint;
+        private int _nMaxUnit;
         private BatManageUnit[] _bmus;
         private VersionID _versionid;
         private bool _bGroupSet;
@@ -88,18 +88,18 @@ namespace Ralnovex.Battery
 
         public int MaxUnit
         {
-            get { return _nMaxUint; }
+            get { return _nMaxUnit; }
             set
             {
                 // Setting MaxUnit reallocates the status arrays and replaces every unit. The next
                 // RegoutPwrsStatus therefore reports all present units as online again. It must be
                 // set before any poll is parsed.
-                _nMaxUint = value;
+                _nMaxUnit = value;
 
-                NewMethod(MaxUnit);
+                InitializeStatusArrays(MaxUnit);
 
-                _bmus = new BatManageUnit[_nMaxUint];
-                for(int i = 0;i<_nMaxUint;i++)
+                _bmus = new BatManageUnit[_nMaxUnit];
+                for(int i = 0;i<_nMaxUnit;i++)
                 {
                     _bmus[i] = new BatManageUnit();
                     _bmus[i].BmuParams.BMS = this;
@@ -108,7 +108,7 @@ namespace Ralnovex.Battery
             }
         }
 
-        private void NewMethod(int nMaxUnit)
+        private void InitializeStatusArrays(int nMaxUnit)
         {
             #region initialization
             arrPwrsBasicStatus = new string[nMaxUnit];
@@ -146,7 +146,7 @@ namespace Ralnovex.Battery
                 // gets it, not its controls or params.
                 if (_bParallel) //并机模块：广播类命令到所有模块
                 {
-                    for (int i = 0; i < _nMaxUint; i++)
+                    for (int i = 0; i < _nMaxUnit; i++)
                     {
                         _bmus[i].VersionID = _versionid;
                         _bmus[i].BmuControls.VersionID = _versionid;
@@ -443,7 +443,7 @@ namespace Ralnovex.Battery
             {
                 _bParallel = value;
                 //set the flags following.
-                for (int i = 0; i < _nMaxUint; i++)
+                for (int i = 0; i < _nMaxUnit; i++)
                 {
                     _bmus[i].BmuControls.Parallel = value;
                     _bmus[i].BmuParams.Parallel = value;
