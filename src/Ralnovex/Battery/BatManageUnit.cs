@@ -362,8 +362,7 @@ namespace Ralnovex.Battery
             //分析得到的数据 
             if (!reg.Match(strInfo).Success)
             {
-                Exception e = new Exception("获取扫描数据时，解析错误");
-                throw e;
+                throw new Exception("获取扫描数据时，解析错误");
             }
 
             // The first successful scan only starts the clock, so the first charge step covers the
@@ -506,7 +505,7 @@ namespace Ralnovex.Battery
                 // value and raises no cycle event.
                 if (Convert.ToInt32(OtherStatus[1]) >= 0 && !string.IsNullOrEmpty(preOtherStauts[1]))
                 {
-                    OnRaiseBatteryEvent(new BatteryEventArgs(0, EventSource.CycleAdded, "-1", "循环", "完成第" + OtherStatus[1].ToString() + "循环"));
+                    OnRaiseBatteryEvent(new BatteryEventArgs(0, EventSource.CycleAdded, "-1", "循环", "完成第" + OtherStatus[1] + "循环"));
                 }
             }
 
@@ -564,8 +563,7 @@ namespace Ralnovex.Battery
             //分析得到的数据 
             if (!reg.Match(strInfo).Success)
             {
-                Exception e = new Exception("获取扫描数据时，解析错误");
-                throw e;
+                throw new Exception("获取扫描数据时，解析错误");
             }
 
             MatchCollection mch = reg.Matches(strInfo);
@@ -662,7 +660,7 @@ namespace Ralnovex.Battery
             {
                 if (Convert.ToInt32(OtherStatus[1]) >= 0 && !string.IsNullOrEmpty(preOtherStauts[1]))
                 {
-                    OnRaiseBatteryEvent(new BatteryEventArgs(0, EventSource.CycleAdded, "-1", "循环", "完成第" + OtherStatus[1].ToString() + "循环"));
+                    OnRaiseBatteryEvent(new BatteryEventArgs(0, EventSource.CycleAdded, "-1", "循环", "完成第" + OtherStatus[1] + "循环"));
                 }
             }
 
@@ -816,16 +814,14 @@ namespace Ralnovex.Battery
             Regex regTime = new Regex(@"[-0-9]+\s+[0-9:]+");
             if (!regTime.Match(strInfo).Success)
             {
-                Exception e = new Exception("获取历史数据时间时，解析错误");
-                throw e;
+                throw new Exception("获取历史数据时间时，解析错误");
             }
             historyData.strTime = regTime.Match(strInfo).Value;
 
             Regex regGlanceInfo = new Regex(@"(:\s)([-a-zA-Z0-9./]+)", RegexOptions.Multiline);
             if (!regGlanceInfo.Match(strInfo).Success)
             {
-                Exception e = new Exception("获取历史数据一般信息时，解析错误");
-                throw e;
+                throw new Exception("获取历史数据一般信息时，解析错误");
             }
 
 
@@ -846,8 +842,7 @@ namespace Ralnovex.Battery
             Regex regSingleItem = new Regex(@"[-0-9%a-zA-Z]+");
             if (!regCellItemContent.Match(strInfo).Success)
             {
-                Exception e = new Exception("获取历史数据条目内容时，解析错误");
-                throw e;
+                throw new Exception("获取历史数据条目内容时，解析错误");
             }
 
             MatchCollection mchContent = regCellItemContent.Matches(strInfo);
@@ -895,8 +890,7 @@ namespace Ralnovex.Battery
             //解析是否成功
             if (!regUnitInfo.Match(strInfo).Success)
             {
-                Exception e = new Exception("获取设备参数时，解析错误");
-                throw e;
+                throw new Exception("获取设备参数时，解析错误");
             }
             MatchCollection mcParamHasUnit = regUnitInfo.Matches(strInfo);
             for (int i = 0; i < mcParamHasUnit.Count; i++)
@@ -1024,8 +1018,7 @@ namespace Ralnovex.Battery
             //解析是否成功
             if (!regUnitInfo.Match(strInfo).Success)
             {
-                Exception e = new Exception("获取设备参数时，解析错误");
-                throw e;
+                throw new Exception("获取设备参数时，解析错误");
             }
             MatchCollection mcParamHasUnit = regUnitInfo.Matches(strInfo);
             for (int i = 0; i < mcParamHasUnit.Count; i++)
@@ -1061,8 +1054,7 @@ namespace Ralnovex.Battery
             //解析是否成功
             if (!regUnitInfo.Match(strInfo).Success)
             {
-                Exception e = new Exception("获取设备参数时，解析错误");
-                throw e;
+                throw new Exception("获取设备参数时，解析错误");
             }
             MatchCollection mcParamHasUnit = regUnitInfo.Matches(strInfo);
             for (int i = 0; i < mcParamHasUnit.Count; i++)

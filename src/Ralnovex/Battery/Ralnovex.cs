@@ -147,9 +147,9 @@ namespace Ralnovex.Battery
 
 
             // 模组告警来源对应表
-            object[,] arryOfMdlEventSource = {{(int)0,EventSource.ModuleSoc},{(int)1,EventSource.ModuleBasic},
-                                              {(int)2,EventSource.ModuleCurrent},{(int)3,EventSource.ModuleVoltage},
-                                              {(int)4,EventSource.ModuleTemperature}};
+            object[,] arryOfMdlEventSource = {{0,EventSource.ModuleSoc},{1,EventSource.ModuleBasic},
+                                              {2,EventSource.ModuleCurrent},{3,EventSource.ModuleVoltage},
+                                              {4,EventSource.ModuleTemperature}};
             _batDictEventSource.Clear();
             for (int i = 0; i < arryOfMdlEventSource.GetLength(0); i++)
             {
@@ -168,8 +168,8 @@ namespace Ralnovex.Battery
             }
 
             object[,] arryOfChsSource = {
-                                      {(int)0,"basic state"}, {(int)1,"voltage state"},
-                                      { (int)2, "current state" }, { (int)3, "temperature state" }
+                                      {0,"basic state"}, {1,"voltage state"},
+                                      { 2, "current state" }, { 3, "temperature state" }
                                   };
             for (int i = 0; i < arryOfChsSource.GetLength(0); i++)
             {
