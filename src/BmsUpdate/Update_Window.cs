@@ -555,13 +555,6 @@ namespace BmsUpdate
             if (DialogResult.OK == openfiledlg.ShowDialog() && openfiledlg.FileName != null) //打开指定的文件
             {
                 tbxPath.Text = openfiledlg.FileName;
-
-                //获取文件名
-                int order = tbxPath.Text.LastIndexOf("\\");
-                int point = tbxPath.Text.LastIndexOf(".");
-                if (point <= order)   //文件名没有扩展名
-                    point = tbxPath.Text.Length;
-                string temp = tbxPath.Text.Substring(order + 1, point - order - 1).ToLower();
             }
         }
         #endregion
@@ -659,11 +652,11 @@ namespace BmsUpdate
         //更新完成之后的进度条显示了多少
         private void UpdateProgress(TaskMessage msg, int progress)
         {
-            BatManageSystem stb = (BatManageSystem) msg.MsgArg;
-            var updateinfo = stb.UpdateInfo;
+            BatManageSystem bms = (BatManageSystem) msg.MsgArg;
+            var updateinfo = bms.UpdateInfo;
             this.Invoke(new MethodInvoker(() =>
             {
-                tbxCheck.Text = "Sum Check";
+                tbxCheck.Text = UpdateInfo.CheckType;
                 // The packet count is filled in only on the first progress report, when the update
                 // info has been set up.
                 if (progress == 0) //刚开始进度条和 升级数据包展示出来，
