@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Threading;
 using Ralnovex.Battery;
 using Xunit;
 
@@ -10,11 +12,11 @@ namespace BmsUpdate.Tests
         public void SaveTextDataWritesTheFileThenCallsBack()
         {
             string path = Path.GetTempFileName();
-            using (System.Threading.ManualResetEvent called = new System.Threading.ManualResetEvent(false))
+            using (ManualResetEvent called = new ManualResetEvent(false))
             {
-                System.IAsyncResult result = null;
-                System.Threading.SynchronizationContext.SetSynchronizationContext(null);
-                System.IAsyncResult returned = new DataStorage().SaveTextData("log\r\nline", path, r => { result = r; called.Set(); });
+                IAsyncResult result = null;
+                SynchronizationContext.SetSynchronizationContext(null);
+                IAsyncResult returned = new DataStorage().SaveTextData("log\r\nline", path, r => { result = r; called.Set(); });
                 Assert.True(called.WaitOne(5000));
                 Assert.Same(returned, result);
                 Assert.True(returned.IsCompleted);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -59,7 +60,7 @@ namespace BmsUpdate.Tests
     {
         public readonly MsgBackgroundWorker Worker;
         public readonly BatManageSystem Bms = new BatManageSystem();
-        public readonly System.Collections.Generic.List<string> Debug = new System.Collections.Generic.List<string>();
+        public readonly List<string> Debug = new List<string>();
         public bool TimedOut;
         public TaskMessage Last;
 

@@ -57,10 +57,7 @@ namespace Ralnovex.Battery
         public string strVoltageState;
         public string strTemperatureState;
     }
-}
 
-namespace Ralnovex.Battery
-{
     /// <summary>
     /// 电芯SOH计数：每一行SOH信息的计数，任一非零即为异常
     /// </summary>
